@@ -60,7 +60,7 @@ namespace KNmCtIncWCF
 
         public void ProvideFault(Exception error, MessageVersion version, ref Message fault)
         {
-            fault = Message.CreateMessage(version, new FaultException(error.Message).CreateMessageFault(), null);
+            fault = Message.CreateMessage(version, MessageFault.CreateFault(new FaultCode("Receiver"), error.Message), null);
             fault.Headers.RelatesTo = OperationContext.Current.IncomingMessageHeaders.MessageId;
         }
     }
