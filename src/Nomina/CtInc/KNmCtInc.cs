@@ -12,7 +12,7 @@ namespace KNmCtIncBD
     [System.Runtime.InteropServices.ComVisible(true)]
     public interface IKNmCtInc
     {
-        void Set_Appserver(string valueA, string valueB);                  //[In, Out]
+        void Set_Appserver(string server, string port);                  //[In, Out]
 
         int ProgramLogin(object p_data_in,
                          out object p_data_out,
@@ -48,8 +48,8 @@ namespace KNmCtIncBD
 
 
         string Message = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
-        string g_valueA;
-        string g_valueB;
+        string g_server;
+        string g_port;
 
         public KNmCtInc()
             : base()
@@ -58,18 +58,18 @@ namespace KNmCtIncBD
 
         private void InicializaServer()
         {
-            this.Set_Appserver(g_valueA, g_valueB);
+            this.Set_Appserver(g_server, g_port);
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
             {
                 throw new COMException(g_Txterror);
             }
         }
 
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string server, string port)
         {
-            this.g_valueA = valueA;
-            this.g_valueB = valueB;
-            this.com = new ServiceWrapper<IKNmCtIncWCF>(valueA, valueB).Channel;
+            this.g_server = server;
+            this.g_port = port;
+            this.com = new ServiceWrapper<IKNmCtIncWCF>(server, port).Channel;
         }
 
         private void OnChannelFaulted(object sender, EventArgs e)
