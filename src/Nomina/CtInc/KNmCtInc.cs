@@ -481,11 +481,7 @@ namespace KNmCtIncBD
         {
             try
             {
-                object[] pars;
-                pars = (object[])pDataIN;
-                int retorno;
-                retorno = this.com.GenerarRMT(pars);
-                return retorno;                 
+                return this.com.GenerarRMT((object[])pDataIN);
             }
             catch (FaultException e)
             {
@@ -508,9 +504,7 @@ namespace KNmCtIncBD
         {
             try
             {
-                object[] pars;
-                pars = (object[])pDataIN;
-                this.com.AsignaEmpresa(pars);
+                this.com.AsignaEmpresa((object[])pDataIN);
             }
             catch (FaultException e)
             {
